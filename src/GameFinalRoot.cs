@@ -38,7 +38,7 @@ public class GameFinalRoot : FrameworkRoot, IComposable, IRunnable, IShutdownabl
 
     public void Run()
     {
-        // The final source is made silent and looping so StartChangeSound can fade it in.
+        // The final source gets the happy tune, silent and looping, so StartChangeSound can fade it in.
         PrepareHappySound();
     }
 
@@ -94,6 +94,7 @@ public class GameFinalRoot : FrameworkRoot, IComposable, IRunnable, IShutdownabl
 
     private void PrepareHappySound()
     {
+        _finalSource.clip = _happySound;
         _finalSource.playOnAwake = false;
         _finalSource.loop = true;
         _finalSource.volume = 0f;

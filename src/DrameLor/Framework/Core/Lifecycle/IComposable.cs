@@ -1,0 +1,7 @@
+namespace DrameLor.Framework.Core.Lifecycle
+{
+    public interface IComposable
+    {
+        void Compose();
+    }
+}
