@@ -70,7 +70,7 @@ public class PlayerInteraction : MonoBehaviour, IDisposable
             {
                 if (!interactable.IsActive)
                 {
-                    return;
+                    interactable = null;
                 }
 
                 detectedInteractable = interactable;

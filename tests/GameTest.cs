@@ -38,5 +38,27 @@ public abstract class GameTest : IDisposable
         foreach (string command in commands) Game.Execute(command);
     }
 
+    protected Vector3 PositionOf(string name) => Game.Find(name).transform.position;
+
+    /// <summary>Opens the terminal of the level just started and starts its mini-game.</summary>
+    protected void StartMiniGame() => Play("aim Terminal", "press e", "click StartButton");
+
+    /// <summary>Turns up each pair of the started memory game by what the faces show.</summary>
+    protected void SolveMemory()
+    {
+        MemoryCardView[] cards = Game.Find("Cards").GetComponentsInChildren<MemoryCardView>();
+        for (int first = 0; first < cards.Length; first++)
+        {
+            int second = Array.FindLastIndex(cards, card => card.SymbolId == cards[first].SymbolId);
+            if (second <= first) continue;
+            Play($"click Card(Clone)#{first + 1}", $"click Card(Clone)#{second + 1}", "wait 1.5");
+        }
+    }
+
+    protected void Enter(string code)
+    {
+        foreach (char digit in code) Play($"aim Key{digit}", "press e");
+    }
+
     public void Dispose() => Console.SetOut(_console);
 }
