@@ -127,9 +127,7 @@ public sealed class Session
         piece.GetComponent<IDragHandler>()?.OnDrag(pointer);
         slot.GetComponent<IDropHandler>()?.OnDrop(pointer);
         piece.GetComponent<IEndDragHandler>()?.OnEndDrag(pointer);
-        Console.WriteLine(piece.transform.parent == slot.transform
-            ? $"{pieceName} stays in {slotName}"
-            : $"{pieceName} snaps back");
+        Console.WriteLine($"{pieceName} is in {piece.transform.parent.name}");
         Frame();
     }
 

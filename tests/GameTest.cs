@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -58,6 +59,24 @@ public abstract class GameTest : IDisposable
     protected void Enter(string code)
     {
         foreach (char digit in code) Play($"aim Key{digit}", "press e");
+    }
+
+    /// <summary>The buttons that light up while the round plays, in order.</summary>
+    protected List<int> WatchSequence(float delay, int steps)
+    {
+        var shown = new List<int>();
+        var lit = new HashSet<int>();
+        for (float time = 0f; time < delay + steps * 0.65f + 0.05f; time += Session.FrameTime)
+        {
+            string screen = Screen;
+            for (int button = 1; button <= 4; button++)
+            {
+                if (!screen.Contains($"SeqButton{button} \"{button}\" [yellow]")) lit.Remove(button);
+                else if (lit.Add(button) && time > 0f) shown.Add(button);
+            }
+            Game.Frame();
+        }
+        return shown;
     }
 
     public void Dispose() => Console.SetOut(_console);

@@ -167,11 +167,10 @@ public class JobTests : GameTest
         Assert.Contains("text Piece4 \"Фрагмент 4\"", Screen);
 
         Play("drag Piece1 Slot2");
-        Assert.Contains("Piece1 snaps back", Output);
-        Assert.Equal(Game.Find("PieceTray").transform, Game.Find("Piece1").transform.parent);
+        Assert.Contains("Piece1 is in PieceTray", Output);
 
         for (int piece = 1; piece <= 4; piece++) Play($"drag Piece{piece} Slot{piece}");
-        Assert.Contains("Piece4 stays in Slot4", Output);
+        Assert.Contains("Piece4 is in Slot4", Output);
         Assert.Contains("text CodeText \"5062\"", Screen);
     }
 
@@ -296,23 +295,5 @@ public class JobTests : GameTest
         bus.Publish(new GameCompleteEvent());
         Assert.StartsWith("scene Level2, camera PlayerCam, cursor locked", Screen);
         Assert.DoesNotContain("sound: GameOver", Output);
-    }
-
-    /// <summary>The buttons that light up while the round plays, in order.</summary>
-    private List<int> WatchSequence(float delay, int steps)
-    {
-        var shown = new List<int>();
-        var lit = new HashSet<int>();
-        for (float time = 0f; time < delay + steps * 0.65f + 0.05f; time += Session.FrameTime)
-        {
-            string screen = Screen;
-            for (int button = 1; button <= 4; button++)
-            {
-                if (!screen.Contains($"SeqButton{button} \"{button}\" [yellow]")) lit.Remove(button);
-                else if (lit.Add(button) && time > 0f) shown.Add(button);
-            }
-            Game.Frame();
-        }
-        return shown;
     }
 }
