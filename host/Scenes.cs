@@ -245,6 +245,7 @@ public static class Scenes
 
         Transform hud = Canvas("Hud");
         GameObject hudPanel = UiNode("HudPanel", hud);
+        Label("Crosshair", hudPanel.transform, "+");
         GameObject prompt = UiNode("PromptPanel", hudPanel.transform);
         GameObject gameOver = UiNode("GameOverPanel", hud);
         Label("GameOverText", gameOver.transform, "Вас поймали");

@@ -88,6 +88,7 @@ public class GameRuleTests : GameTest
 
         Play("drag Piece1 Slot1", "drag Piece1 Slot2");
         Assert.Equal(2, Output.Split("Piece1 is in Slot1").Length - 1);
+        Assert.Equal(PositionOf("Slot1"), PositionOf("Piece1"));
         Assert.DoesNotContain("CodeText", Screen);
     }
 

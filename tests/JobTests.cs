@@ -72,7 +72,7 @@ public class JobTests : GameTest
         Vector3 monster = PositionOf("Monster");
         Play("aim Terminal", "press e", "click CamerasButton", "hold w 1");
         Assert.Contains("camera TerminalCam, cursor free", Screen);
-        Assert.DoesNotContain("PromptText", Screen);
+        Assert.DoesNotContain("Crosshair", Screen);
         Assert.Contains("feed CctvFeed live", Screen);
         Assert.Equal(0f, PositionOf("Player").z);
         Assert.True(PositionOf("Monster").z > monster.z + 0.3f);
@@ -81,6 +81,7 @@ public class JobTests : GameTest
         monster = PositionOf("Monster");
         Play("click CamerasButton", "wait 1");
         Assert.Contains("camera PlayerCam, cursor locked", Screen);
+        Assert.Contains("text Crosshair", Screen);
         Assert.Contains("text PromptText \"E — Открыть терминал\"", Screen);
         Assert.Contains("feed CctvFeed no signal", Screen);
         Assert.Equal(monster.z, PositionOf("Monster").z);
@@ -99,6 +100,9 @@ public class JobTests : GameTest
         Play("click BackButton");
         Assert.DoesNotContain("CctvFeed", Screen);
         Assert.Equal(2, Output.Split("sound: TerminalButton").Length - 1);
+
+        Play("click CamerasButton", "press escape", "aim Terminal", "press e");
+        Assert.DoesNotContain("CctvFeed", Screen);
     }
 
     [Fact]
@@ -140,6 +144,7 @@ public class JobTests : GameTest
         Start("Level2");
         StartMiniGame();
         Play("click BeginButton");
+        Assert.DoesNotContain("BeginButton", Screen);
         for (int round = 1; round <= 5; round++)
         {
             List<int> shown = WatchSequence(0.7f, round);
@@ -166,8 +171,10 @@ public class JobTests : GameTest
         Play("aim Terminal", "press e");
         Assert.Contains("text Piece4 \"Фрагмент 4\"", Screen);
 
+        Vector3 home = PositionOf("Piece1");
         Play("drag Piece1 Slot2");
         Assert.Contains("Piece1 is in PieceTray", Output);
+        Assert.Equal(home, PositionOf("Piece1"));
 
         for (int piece = 1; piece <= 4; piece++) Play($"drag Piece{piece} Slot{piece}");
         Assert.Contains("Piece4 is in Slot4", Output);

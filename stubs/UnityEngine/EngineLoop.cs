@@ -22,7 +22,7 @@ namespace UnityEngine
         private static readonly List<(string Name, AsyncOperation Operation)> PendingLoads = new List<(string, AsyncOperation)>();
         private static readonly List<Object> PendingDestroys = new List<Object>();
         private static readonly Dictionary<(Type, string), MethodInfo> Messages = new Dictionary<(Type, string), MethodInfo>();
-        private static readonly MainThreadContext MainThread = new MainThreadContext();
+        private static MainThreadContext _mainThread = new MainThreadContext();
 
         private const BindingFlags Declared =
             BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
@@ -48,13 +48,14 @@ namespace UnityEngine
             Cursor.visible = true;
             InputSystem.InputSystem.Reset();
             DG.Tweening.DOTween.Reset();
-            SynchronizationContext.SetSynchronizationContext(MainThread);
+            _mainThread = new MainThreadContext();
+            SynchronizationContext.SetSynchronizationContext(_mainThread);
             Load(sceneName);
         }
 
         public static void Step(float deltaTime)
         {
-            SynchronizationContext.SetSynchronizationContext(MainThread);
+            SynchronizationContext.SetSynchronizationContext(_mainThread);
             Time.Advance(deltaTime);
 
             var loads = PendingLoads.ToArray();
@@ -81,7 +82,7 @@ namespace UnityEngine
 
             foreach (Coroutine coroutine in Coroutines.ToArray()) coroutine.Tick();
 
-            MainThread.Pump();
+            _mainThread.Pump();
 
             while (PendingDestroys.Count > 0)
             {
