@@ -55,8 +55,6 @@ namespace UnityEngine
         public override bool Equals(object other) => other is Object o ? this == o : other is null && IsDestroyed;
 
         public override int GetHashCode() => base.GetHashCode();
-
-        public override string ToString() => name;
     }
 
     public class ScriptableObject : Object

@@ -26,7 +26,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Transform transform { get; internal set; }
-        public float distance { get; internal set; }
     }
 
     public class Collider : Component
@@ -72,7 +71,7 @@ namespace UnityEngine
                     if (Enter(ray, box.transform.position + box.center, box.size * 0.5f) is float distance && distance <= nearest)
                     {
                         nearest = distance;
-                        hitInfo = new RaycastHit { transform = box.transform, distance = distance };
+                        hitInfo = new RaycastHit { transform = box.transform };
                     }
                 }
             }

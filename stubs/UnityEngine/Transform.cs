@@ -15,7 +15,6 @@ namespace UnityEngine
 
         public Transform parent => _parent;
         public Transform root => _parent is null ? this : _parent.root;
-        public int childCount => Children.Count;
 
         public Vector3 localPosition
         {
@@ -45,8 +44,6 @@ namespace UnityEngine
 
         public Vector3 forward => rotation * Vector3.forward;
         public Vector3 right => rotation * Vector3.right;
-
-        public Transform GetChild(int index) => Children[index];
 
         public void Rotate(Vector3 eulers) => _localRotation = _localRotation * Quaternion.Euler(eulers);
 
