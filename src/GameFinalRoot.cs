@@ -38,7 +38,7 @@ public class GameFinalRoot : FrameworkRoot, IComposable, IRunnable, IShutdownabl
 
     public void Run()
     {
-        // The final source gets the happy tune, silent and looping, so StartChangeSound can fade it in.
+        // The final source is made silent and looping so StartChangeSound can fade it in.
         PrepareHappySound();
     }
 
