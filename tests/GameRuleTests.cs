@@ -5,33 +5,31 @@ using Xunit;
 /// <summary>The rules of the game's parts that the jobs rest on.</summary>
 public class GameRuleTests : GameTest
 {
-    private int Count(string sound) => Output.Split($"sound: {sound}").Length - 1;
-
     [Fact]
     public void TheKeypadTakesDigitsOnlyWhileActive()
     {
         Start("Level1");
         Play("aim Key1", "press e");
-        Assert.Equal(0, Count("KeyBeep"));
+        Assert.Equal(0, Count("sound: KeyBeep"));
 
         StartMiniGame();
         SolveMemory();
         Play("click ContinueButton");
         Enter("12398");
-        Assert.Equal(4, Count("KeyBeep"));
+        Assert.Equal(4, Count("sound: KeyBeep"));
         Assert.Contains("text KeypadDisplay \"1239\"", Screen);
 
         Play("wait 1");
         Enter("5");
-        Assert.Equal(4, Count("KeyBeep"));
+        Assert.Equal(4, Count("sound: KeyBeep"));
         Play("wait 3");
         Enter("4826");
-        Assert.Equal(8, Count("KeyBeep"));
+        Assert.Equal(8, Count("sound: KeyBeep"));
         Assert.Contains("text KeypadDisplay \"4826\"", Screen);
 
         Play("wait 1");
         Enter("1");
-        Assert.Equal(8, Count("KeyBeep"));
+        Assert.Equal(8, Count("sound: KeyBeep"));
         Assert.Contains("text KeypadDisplay \"Проход открыт\"", Screen);
     }
 
@@ -45,9 +43,9 @@ public class GameRuleTests : GameTest
         int third = other == 1 ? 2 : 1;
 
         Play("click Card(Clone)#1", "click Card(Clone)#1", "wait 0.5", "click Card(Clone)#1");
-        Assert.Equal(1, Count("CardFlip"));
+        Assert.Equal(1, Count("sound: CardFlip"));
         Play($"click Card(Clone)#{other + 1}", "wait 0.5", $"click Card(Clone)#{third + 1}");
-        Assert.Equal(2, Count("CardFlip"));
+        Assert.Equal(2, Count("sound: CardFlip"));
         Assert.Contains($"button Card(Clone)#{third + 1} \"?\"", Screen);
 
         Play("wait 1", $"click Card(Clone)#{third + 1}", "wait 0.5");
@@ -67,7 +65,7 @@ public class GameRuleTests : GameTest
         Play("wait 1", $"click SeqButton{first}");
         Assert.Contains("button BeginButton", Screen);
         Assert.DoesNotContain("[yellow]", Screen);
-        Assert.Equal(0, Count("Incorrect"));
+        Assert.Equal(0, Count("sound: Incorrect"));
 
         Play("click BeginButton");
         var resumed = WatchSequence(0.7f, 3);
@@ -82,12 +80,12 @@ public class GameRuleTests : GameTest
         Play("aim Fragment1");
         StartMiniGame();
         Play("press escape", "aim Fragment1", "press e", "aim Fragment1", "aim Terminal", "press e");
-        Assert.Equal(2, Output.Split("no Fragment1 in sight").Length - 1);
+        Assert.Equal(2, Count("no Fragment1 in sight"));
         Assert.Contains("text Piece1", Screen);
         Assert.DoesNotContain("text Piece2", Screen);
 
         Play("drag Piece1 Slot1", "drag Piece1 Slot2");
-        Assert.Equal(2, Output.Split("Piece1 is in Slot1").Length - 1);
+        Assert.Equal(2, Count("Piece1 is in Slot1"));
         Assert.Equal(PositionOf("Slot1"), PositionOf("Piece1"));
         Assert.DoesNotContain("CodeText", Screen);
     }
@@ -125,7 +123,7 @@ public class GameRuleTests : GameTest
 
         Play("aim Terminal", "press e", "press e");
         Object.FindAnyObjectByType<ComputerTerminal>().Interact(null);
-        Assert.Equal(1, Count("TerminalOpen"));
+        Assert.Equal(1, Count("sound: TerminalOpen"));
 
         Play("press escape", "press escape");
         Object.FindAnyObjectByType<TerminalRoot>().CloseTerminal();

@@ -28,6 +28,9 @@ public abstract class GameTest : IDisposable
 
     protected string Screen => Game.Screen();
 
+    /// <summary>How often the game has printed the text.</summary>
+    protected int Count(string text) => Output.Split(text).Length - 1;
+
     protected void Start(string scene)
     {
         EngineLoop.Start(scene);

@@ -99,7 +99,7 @@ public class JobTests : GameTest
 
         Play("click BackButton");
         Assert.DoesNotContain("CctvFeed", Screen);
-        Assert.Equal(2, Output.Split("sound: TerminalButton").Length - 1);
+        Assert.Equal(2, Count("sound: TerminalButton"));
 
         Play("click CamerasButton", "press escape", "aim Terminal", "press e");
         Assert.DoesNotContain("CctvFeed", Screen);
