@@ -71,8 +71,8 @@ public class MemorySequenceGame : MiniGame
     }
 
     /// <summary>
-    /// Stops any playback or retry, clears highlights and shows the begin button again. Input stays
-    /// off until a sequence finishes playing.
+    /// Stops any playback or retry, clears highlights and shows the begin button again unless the
+    /// game is completed. Input stays off until a sequence finishes playing.
     /// </summary>
     public override void PauseGame()
     {
@@ -86,7 +86,7 @@ public class MemorySequenceGame : MiniGame
             button.ResetVisual();
         }
 
-        _beginButton.gameObject.SetActive(true);
+        _beginButton.gameObject.SetActive(!IsCompleted);
     }
 
     private IEnumerator ShowNextRound()

@@ -32,7 +32,7 @@ public class RoomMonsterRoot : FrameworkRoot, IComposable, IRunnable, IShutdowna
     }
 
     /// <summary>
-    /// Raised as PlayerCaughtEvent, so the input and player roots react through the bus.
+    /// Raised as PlayerCaughtEvent, so the terminal, input and player roots react through the bus.
     /// </summary>
     public void OnPlayerCaught()
     {

@@ -1,3 +1,4 @@
+using System;
 using DrameLor.Framework.Audio;
 using DrameLor.Framework.Core.Events;
 using DrameLor.Framework.Core.Lifecycle;
@@ -34,6 +35,7 @@ public class TerminalRoot : FrameworkRoot, IComposable, IRunnable, IShutdownable
     private IEventBus _eventBus;
     private IAudioService _audioService;
     private MiniGamesService _miniGamesService;
+    private IDisposable _playerCaughtSubscription;
     
     private bool _isOpened;
     private bool _miniGameStarted;
@@ -53,6 +55,9 @@ public class TerminalRoot : FrameworkRoot, IComposable, IRunnable, IShutdownable
         
         _eventBus = Context.GetService<IEventBus>();
         _audioService = Context.GetService<IAudioService>();
+        // Subscribed here, ahead of the other roots' Run, so a catch closes the terminal before the
+        // input and player roots free the cursor and freeze the player.
+        _playerCaughtSubscription = _eventBus.Subscribe<PlayerCaughtEvent>(OnPlayerCaught);
 
         _terminal.Initialize(this);
         
@@ -188,9 +193,10 @@ public class TerminalRoot : FrameworkRoot, IComposable, IRunnable, IShutdownable
         }
 
         _miniGamesService.Completed -= OnGameCompleted;
+        _playerCaughtSubscription?.Dispose();
     }
 
-    private void OnPlayerCaught()
+    private void OnPlayerCaught(PlayerCaughtEvent eventData)
     {
         CloseTerminal();
     }
@@ -206,5 +212,6 @@ public class TerminalRoot : FrameworkRoot, IComposable, IRunnable, IShutdownable
         _victoryView.Dispose();
         _miniGamesService.Dispose();
         _startView.Dispose();
+        _cameraView.Dispose();
     }
 }

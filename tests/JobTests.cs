@@ -260,8 +260,11 @@ public class JobTests : GameTest
         Assert.DoesNotContain("GameOverText", Screen);
         Play("wait 1");
         Assert.Contains("text GameOverText \"Вас поймали\"", Screen);
-        Assert.Contains("cursor free", Screen);
+        Assert.Contains("camera PlayerCam, cursor free", Screen);
         Assert.Contains("sound: GameOver", Output);
+        Play("press escape", "hold w 0.5");
+        Assert.Contains("cursor free", Screen);
+        Assert.Equal(0f, PositionOf("Player").z);
 
         Play("click RestartButton", "wait 0.1");
         Assert.StartsWith("scene Level1, camera PlayerCam, cursor locked", Screen);
