@@ -38,8 +38,7 @@ public class GameRuleTests : GameTest
     {
         Start("Level1");
         StartMiniGame();
-        MemoryCardView[] cards = Game.Find("Cards").GetComponentsInChildren<MemoryCardView>();
-        int other = System.Array.FindIndex(cards, card => card.SymbolId != cards[0].SymbolId);
+        int other = CardUnlikeTheFirst();
         int third = other == 1 ? 2 : 1;
 
         Play("click Card(Clone)#1", "click Card(Clone)#1", "wait 0.5", "click Card(Clone)#1");

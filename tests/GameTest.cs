@@ -47,10 +47,20 @@ public abstract class GameTest : IDisposable
     /// <summary>Opens the terminal of the level just started and starts its mini-game.</summary>
     protected void StartMiniGame() => Play("aim Terminal", "press e", "click StartButton");
 
+    /// <summary>The started memory game's cards, in the order `screen` numbers them.</summary>
+    protected MemoryCardView[] Cards => Game.Find("Cards").GetComponentsInChildren<MemoryCardView>();
+
+    /// <summary>The index of the first card whose face differs from the first card's.</summary>
+    protected int CardUnlikeTheFirst()
+    {
+        MemoryCardView[] cards = Cards;
+        return Array.FindIndex(cards, card => card.SymbolId != cards[0].SymbolId);
+    }
+
     /// <summary>Turns up each pair of the started memory game by what the faces show.</summary>
     protected void SolveMemory()
     {
-        MemoryCardView[] cards = Game.Find("Cards").GetComponentsInChildren<MemoryCardView>();
+        MemoryCardView[] cards = Cards;
         for (int first = 0; first < cards.Length; first++)
         {
             int second = Array.FindLastIndex(cards, card => card.SymbolId == cards[first].SymbolId);

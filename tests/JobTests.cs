@@ -116,7 +116,7 @@ public class JobTests : GameTest
 
         Play("click Card(Clone)#1", "wait 0.5", "press escape", "aim Terminal", "press e");
         Assert.DoesNotContain("StartButton", Screen);
-        Assert.Single(Game.Find("Cards").GetComponentsInChildren<MemoryCardView>(), card => card.IsRevealed);
+        Assert.Single(Cards, card => card.IsRevealed);
     }
 
     [Fact]
@@ -124,8 +124,7 @@ public class JobTests : GameTest
     {
         Start("Level1");
         StartMiniGame();
-        MemoryCardView[] cards = Game.Find("Cards").GetComponentsInChildren<MemoryCardView>();
-        int other = System.Array.FindIndex(cards, card => card.SymbolId != cards[0].SymbolId);
+        int other = CardUnlikeTheFirst();
         Play("click Card(Clone)#1", $"click Card(Clone)#{other + 1}", "wait 0.5");
         Assert.DoesNotContain("button Card(Clone)#1 \"?\"", Screen);
         Play("wait 1");
