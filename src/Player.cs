@@ -1,4 +1,5 @@
 using System;
+using DrameLor.Framework.Core.Events;
 using Unity.Cinemachine;
 using UnityEngine;
 
@@ -18,7 +19,7 @@ public class Player : MonoBehaviour, IDisposable
     private PlayerRoot _root;
     private InputRoot _inputRoot;
 
-    private DrameLor.Framework.Core.Events.IEventBus _eventBus;
+    private IEventBus _eventBus;
 
     private bool _isActive;
 
@@ -28,7 +29,7 @@ public class Player : MonoBehaviour, IDisposable
     private CharacterController _controller;
     public CharacterController Controller => _controller;
 
-    public void Initialize(PlayerRoot root, InputRoot inputRoot, DrameLor.Framework.Core.Events.IEventBus eventBus)
+    public void Initialize(PlayerRoot root, InputRoot inputRoot, IEventBus eventBus)
     {
         _root = root;
         _inputRoot = inputRoot;

@@ -1,4 +1,5 @@
 using System;
+using DrameLor.Framework.Core.Events;
 using UnityEngine;
 
 public class RoomDoor : MonoBehaviour, IDisposable
@@ -8,14 +9,14 @@ public class RoomDoor : MonoBehaviour, IDisposable
 
     private RoomRoot _root;
     private IDisposable _gameCompleteSubscription;
-    private DrameLor.Framework.Core.Events.IEventBus _eventBus;
+    private IEventBus _eventBus;
 
     /// <summary>
     /// Read from the room root on each access; the lock compares the entered string against it.
     /// </summary>
     public string DoorCode => _root.DoorCode;
 
-    public void Initialize(RoomRoot root, DrameLor.Framework.Core.Events.IEventBus eventBus)
+    public void Initialize(RoomRoot root, IEventBus eventBus)
     {
         _root = root;
         _eventBus = eventBus;
