@@ -31,7 +31,7 @@ public class TerminalRoot : FrameworkRoot, IComposable, IRunnable, IShutdownable
     [SerializeField] private AudioClip _flipCardSound;
     
     private InputRoot _inputRoot;
-    private RoomRoot _rootRoot;
+    private RoomRoot _roomRoot;
     private IEventBus _eventBus;
     private IAudioService _audioService;
     private MiniGamesService _miniGamesService;
@@ -41,12 +41,12 @@ public class TerminalRoot : FrameworkRoot, IComposable, IRunnable, IShutdownable
     private bool _miniGameStarted;
     
     public bool IsOpened => _isOpened;
-    public string DoorCode => _rootRoot.DoorCode;
+    public string DoorCode => _roomRoot.DoorCode;
 
     public void Compose()
     {   
         _inputRoot = Context.GetRoot<InputRoot>();
-        _rootRoot = Context.GetRoot<RoomRoot>();
+        _roomRoot = Context.GetRoot<RoomRoot>();
 
         // The mini-game service is created here and registered in the context, so other code can
         // fetch it from the context.
